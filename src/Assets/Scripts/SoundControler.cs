@@ -69,6 +69,7 @@ public class SoundControler : MonoBehaviour
 
             _music.Play();
             _music.loop = true;
+            oldMusic = -1;
         }
 
         if (oldMusic != StaticData.music)
