@@ -33,11 +33,11 @@ public static class Player
         }) { IsBackground = true }.Start();
         while (!Engine.quit && !lines.IsCompleted)
         {
+            Engine.Frame();
             if (lines.TryTake(out string line))
             {
                 Console.Write(Run(line));
             }
-            Engine.Frame();
         }
         PlayerPrefs.Save();
         server.Dispose();

@@ -19,7 +19,7 @@ public class GameServer : IDisposable
     }
 
     readonly Dictionary<string, Account> accounts = new Dictionary<string, Account>();
-    readonly string[][] castles = File.ReadAllLines(Path.Combine(AppContext.BaseDirectory, "castles.csv")).Skip(1).Select(l => l.Split(',')).ToArray();
+    readonly string[][] castles = File.ReadAllLines(Path.Combine(AppContext.BaseDirectory, "castles.csv")).Skip(2).Select(l => l.Split(',')).ToArray();
     readonly HttpListener listener = new HttpListener();
     int nextCastle, clashes;
 
