@@ -78,8 +78,9 @@ public static class Player
                     TouchScreenKeyboard.current = null;
                     return string.Empty;
                 case "wait":
+                    double seconds = double.Parse(arg, CultureInfo.InvariantCulture);
                     Stopwatch clock = Stopwatch.StartNew();
-                    while (clock.Elapsed.TotalSeconds < double.Parse(arg, CultureInfo.InvariantCulture) && !Engine.quit)
+                    while (clock.Elapsed.TotalSeconds < seconds && !Engine.quit)
                     {
                         Engine.Frame();
                     }

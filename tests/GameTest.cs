@@ -79,6 +79,16 @@ public abstract class GameTest : IDisposable
         get { return Find("Castle").GetComponent<Controler>(); }
     }
 
+    // The first soldiers of the home castle stand on the spiral's first places, in order.
+    protected static void AssertOnTheSpiral(Controler c, int soldiers)
+    {
+        for (int i = 0; i < soldiers; i++)
+        {
+            FindNextPos.Pos(i + 1);
+            Assert.Equal((FindNextPos.posX * 1.7f, FindNextPos.posY * 1.7f), (c.listBlue[i].tr.position.x, c.listBlue[i].tr.position.z));
+        }
+    }
+
     protected static int Count(string prefix)
     {
         return Engine.objects.Count(go => go.name.StartsWith(prefix));

@@ -34,11 +34,7 @@ public class JobTests : GameTest
         Assert.Equal((StaticData.username, "level 0", "/ 50"), (c.txtNameBlue.text, c.txtCastleLevel.text, c.txtMaxTroups[0].text));
         Assert.Equal(("x 497", "x 1", "x 1", "2"), (c.txtNbGem[0].text, c.txtNbKnigh[0].text, c.txtNbArcher[0].text, c.txtTroups[0].text));
         Assert.DoesNotContain(c.towers, t => t.gameObject.activeSelf);
-        for (int i = 0; i < 2; i++)
-        {
-            FindNextPos.Pos(i + 1);
-            Assert.Equal((FindNextPos.posX * 1.7f, FindNextPos.posY * 1.7f), (c.listBlue[i].tr.position.x, c.listBlue[i].tr.position.z));
-        }
+        AssertOnTheSpiral(c, 2);
         Assert.Equal((1, 2), (c.listBlue[0]._controlUnit.type, c.listBlue[1]._controlUnit.type));
         Assert.True(c.btnClash.interactable);
         Assert.True(c.btnAds[0].activeSelf);
@@ -54,11 +50,7 @@ public class JobTests : GameTest
         Assert.True(Castle.listBlue[0].tr.position.x > 30);
         Play("wait 2", "BtnUp 1", "wait 7");
         Assert.Equal((50, 450), (StaticData.nbKnight, StaticData.nbGem));
-        for (int i = 0; i < 50; i++)
-        {
-            FindNextPos.Pos(i + 1);
-            Assert.Equal((FindNextPos.posX * 1.7f, FindNextPos.posY * 1.7f), (Castle.listBlue[i].tr.position.x, Castle.listBlue[i].tr.position.z));
-        }
+        AssertOnTheSpiral(Castle, 50);
         Play("BtnMenu", "wait 1");
         Assert.Equal((50, 450), (StaticData.nbKnight, StaticData.nbGem));
     }

@@ -55,9 +55,10 @@ public class GameServer : IDisposable
 
     string Answer(string page, NameValueCollection form)
     {
-        if (!accounts.TryGetValue(form["localID"] ?? string.Empty, out Account a))
+        string localID = form["localID"] ?? string.Empty;
+        if (!accounts.TryGetValue(localID, out Account a))
         {
-            accounts[form["localID"] ?? string.Empty] = a = new Account();
+            accounts[localID] = a = new Account();
         }
         int Field(string name) => int.TryParse(form[name], out int value) ? value : 0;
         DateTime now = DateTime.UtcNow;
