@@ -15,8 +15,9 @@ public class JobTests : GameTest
         Assert.Equal(1, Engine.scene);
         Assert.Equal(500, StaticData.nbGem);
         Assert.Matches("^Player[0-9]+$", StaticData.username);
-        Assert.Equal((1, 1, 1), (StaticData.nbGame, StaticData.sound, StaticData.music));
+        Assert.Equal((1, 1, 1, 1), (StaticData.nbGame, StaticData.sound, StaticData.music, StaticData.ads));
         PlayerPrefs.Save();
+        Assert.Contains("ads=1", File.ReadAllText(prefs));
         Relaunch();
         Player.Start(0);
         Play("wait 0.1");

@@ -51,6 +51,8 @@ public class Controler : MonoBehaviour
 	public System.Collections.Generic.List<Arrows> listRedArrows = new System.Collections.Generic.List<Arrows> ();
 	public System.Collections.Generic.List<Arrows> listBlueArrows = new System.Collections.Generic.List<Arrows> ();
 	public System.Collections.Generic.List<Walls> listWalls = new System.Collections.Generic.List<Walls> ();
+	// Held by the collision threads and by the main loop while they read or change the lists.
+	readonly object lockLists = new object ();
 	public int alpha = 255;
 
 	AdsUnity ads;
@@ -200,7 +202,9 @@ public class Controler : MonoBehaviour
 					u.tr = go;
 		
 					u.tr.name = "blue" + nbOut;
-					listBlue.Add (u);
+					lock (lockLists) {
+						listBlue.Add (u);
+					}
 					nbOut++;
 				}
 			}
@@ -294,6 +298,7 @@ public class Controler : MonoBehaviour
 				}
 
 				counter++;
+				lock (lockLists) {
 				if (listBlue.Count > nbThread) {
 					min = (listBlue.Count / nbThread) * threadNum;
 					max = (listBlue.Count / nbThread) * (threadNum + 1);
@@ -411,6 +416,7 @@ public class Controler : MonoBehaviour
 						}
 					}
 				}
+				}
 			} catch (System.Exception e) {
 				UnityEngine.Debug.Log (System.DateTime.Now + " Thread Exception" + e.Message);
 			}
@@ -421,6 +427,7 @@ public class Controler : MonoBehaviour
 	{
 
 		while (threadEnabled) {
+			lock (lockLists) {
 			for (int i = 0; i < listTowers.Count; i++) {
 				
 				if (listTowers [i].firePosition.x != 999) {
@@ -614,6 +621,7 @@ public class Controler : MonoBehaviour
 					listBlue [i].target = null;
 					listBlue [i]._controlUnit.StopAgent ();
 				}
+			}
 			}
 
 			if (endGame) {

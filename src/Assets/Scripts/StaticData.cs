@@ -79,6 +79,7 @@ public class StaticData : MonoBehaviour
         {
             sound = 1;
             music = 1;
+            ads = 1;
 
             username = "Player" + UnityEngine.Random.Range(0, 100000);
             email = "myemail@email.com";
@@ -86,6 +87,7 @@ public class StaticData : MonoBehaviour
             PlayerPrefs.SetInt("nbGame", nbGame);
             PlayerPrefs.SetInt("sound", sound);
             PlayerPrefs.SetInt("music", music);
+            PlayerPrefs.SetInt("ads", ads);
         }
 
         if (Application.platform == RuntimePlatform.WindowsEditor)
