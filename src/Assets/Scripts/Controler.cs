@@ -135,15 +135,15 @@ public class Controler : MonoBehaviour
 		Transform go;
 		if (type == 1) {
 			life = 45;
-			go = (Transform)Instantiate (prefabBlue, new Vector3 (x * 1.7f, 0f, y * 1.7f), Quaternion.Euler (0, 0, 0));
+			go = Instantiate (prefabBlue, new Vector3 (x * 1.7f, 0f, y * 1.7f), Quaternion.Euler (0, 0, 0));
 		} else {
 			life = 20;
-			go = (Transform)Instantiate (prefabBlue2, new Vector3 (x * 1.7f, 0f, y * 1.7f), Quaternion.Euler (0, 0, 0));
+			go = Instantiate (prefabBlue2, new Vector3 (x * 1.7f, 0f, y * 1.7f), Quaternion.Euler (0, 0, 0));
 		}
 		u._controlUnit = go.GetComponent<ControlUnit> ();
 		u._controlUnit.life = life;
 		if (moveToX != 1000) {
-			u._controlUnit.MoveTo ((float)moveToX * 1.7f, (float)moveToZ * 1.7f);
+			u._controlUnit.MoveTo (moveToX * 1.7f, moveToZ * 1.7f);
 			u._controlUnit.moveTime = 120;
 		}
 		u.tr = go;
@@ -163,10 +163,10 @@ public class Controler : MonoBehaviour
 		int life = 0;
 		if (type == 1) {
 			life = 45;
-			go = (Transform)Instantiate (prefabRed, new Vector3 (x * 1.7f, 0f, y * 1.7f), Quaternion.Euler (0, 0, 0));
+			go = Instantiate (prefabRed, new Vector3 (x * 1.7f, 0f, y * 1.7f), Quaternion.Euler (0, 0, 0));
 		} else {
 			life = 20;
-			go = (Transform)Instantiate (prefabRed2, new Vector3 (x * 1.7f, 0f, y * 1.7f), Quaternion.Euler (0, 0, 0));
+			go = Instantiate (prefabRed2, new Vector3 (x * 1.7f, 0f, y * 1.7f), Quaternion.Euler (0, 0, 0));
 		}
 		u._controlUnit = go.GetComponent<ControlUnit> ();
 		u.tr = go;
@@ -189,10 +189,10 @@ public class Controler : MonoBehaviour
 					Transform go;
 					if (type == 1) {
 						life = 45;
-						go = (Transform)Instantiate (prefabBlue, new Vector3 (x * 1.7f, 0f, y * 1.7f), Quaternion.Euler (0, 90, 0));
+						go = Instantiate (prefabBlue, new Vector3 (x * 1.7f, 0f, y * 1.7f), Quaternion.Euler (0, 90, 0));
 					} else {
 						life = 20;
-						go = (Transform)Instantiate (prefabBlue2, new Vector3 (x * 1.7f, 0f, y * 1.7f), Quaternion.Euler (0, 90, 0));
+						go = Instantiate (prefabBlue2, new Vector3 (x * 1.7f, 0f, y * 1.7f), Quaternion.Euler (0, 90, 0));
 					}
 	
 					unit++;
@@ -432,7 +432,7 @@ public class Controler : MonoBehaviour
 				
 				if (listTowers [i].firePosition.x != 999) {
 					Arrows arr = new Arrows ();					
-					arr.tr = (Transform)Instantiate (prefabArrow, listTowers [i].pos, listTowers [i].rot);
+					arr.tr = Instantiate (prefabArrow, listTowers [i].pos, listTowers [i].rot);
 					arr.tr.LookAt (listTowers [i].firePosition);
 					listRedArrows.Add (arr);
 					nbArrows++;
@@ -486,7 +486,7 @@ public class Controler : MonoBehaviour
 						}
 						Destroy (listRed [i].tr.gameObject);
 						listRed.RemoveAt (i);
-						scaleRedLife.x=(float)listRed.Count / (float)totalRed;
+						scaleRedLife.x=listRed.Count / totalRed;
 						lifeRed.localScale=scaleRedLife;
 					} else {
 						switch (listRed [i]._controlUnit.mvt) {
@@ -532,7 +532,7 @@ public class Controler : MonoBehaviour
 								} else {
 									Arrows arr = new Arrows ();
 									listRed [i].tr.LookAt (listRed [i].target.transform.position);
-									arr.tr = (Transform)Instantiate (prefabArrow, listRed [i].tr.position, listRed [i].tr.rotation);
+									arr.tr = Instantiate (prefabArrow, listRed [i].tr.position, listRed [i].tr.rotation);
 									arr.tr.LookAt (listRed [i].target.transform.position);
 									listRedArrows.Add (arr);
 									nbArrows++;
@@ -562,7 +562,7 @@ public class Controler : MonoBehaviour
 						Destroy (listBlue [i].tr.gameObject);
 						listBlue.RemoveAt (i);
 
-						scaleBlueLife.x=(float)(StaticData.nbKnight + StaticData.nbMage + StaticData.nbArcher + listBlue.Count) / (float)totalBlue;
+						scaleBlueLife.x=(StaticData.nbKnight + StaticData.nbMage + StaticData.nbArcher + listBlue.Count) / totalBlue;
 						lifeBlue.localScale=scaleBlueLife;
 					} else {
 						switch (listBlue [i]._controlUnit.mvt) {
@@ -604,7 +604,7 @@ public class Controler : MonoBehaviour
 								} else {
 									Arrows arr = new Arrows ();
 									listBlue [i].tr.LookAt (listBlue [i].target.transform.position);
-									arr.tr = (Transform)Instantiate (prefabArrow, listBlue [i].tr.position, listBlue [i].tr.rotation);
+									arr.tr = Instantiate (prefabArrow, listBlue [i].tr.position, listBlue [i].tr.rotation);
 									arr.tr.LookAt (listBlue [i].target.transform.position);
 									listBlueArrows.Add (arr);
 									nbArrows++;
@@ -639,10 +639,10 @@ public class Controler : MonoBehaviour
 	void Update ()
 	{
 		if (fadein) {
-			FadeIn.color = new Color (0, 0, 0, (float)alpha / 255f);
+			FadeIn.color = new Color (0, 0, 0, alpha / 255f);
 			alpha += 10;
 		} else if (alpha >= 0) {
-			FadeIn.color = new Color (0, 0, 0, (float)alpha / 255f);
+			FadeIn.color = new Color (0, 0, 0, alpha / 255f);
 			alpha -= 10;
 			if (alpha < 5) {
 				FadeIn.gameObject.SetActive (false);
@@ -779,10 +779,10 @@ public class Controler : MonoBehaviour
 					//VICTOIRE
 					StartCoroutine (ManageAttack (1));
 					for (int i = 0; i < txtGain.Length; i++) {
-						txtGain [i].text = (int)((nbRedKnightKilled + nbRedArcherKilled) * 2) + " x ";
+						txtGain [i].text = (nbRedKnightKilled + nbRedArcherKilled) * 2 + " x ";
 					}
 					panelWin.gameObject.SetActive (true);
-					StaticData.nbGem += (int)((nbRedKnightKilled + nbRedArcherKilled) * 2);
+					StaticData.nbGem += (nbRedKnightKilled + nbRedArcherKilled) * 2;
 				} else {
 					//PERDU
 					panelLost.gameObject.SetActive (true);
@@ -1233,10 +1233,10 @@ public class Controler : MonoBehaviour
 		}
 
 
-		totalRed = (float)listRed.Count;
-		scaleRedLife.x=(float)listRed.Count / (float)totalRed;
+		totalRed = listRed.Count;
+		scaleRedLife.x=listRed.Count / totalRed;
 		lifeRed.localScale=scaleRedLife;
-		totalBlue = (float)(StaticData.nbKnight + StaticData.nbArcher + StaticData.nbMage);
+		totalBlue = StaticData.nbKnight + StaticData.nbArcher + StaticData.nbMage;
 
 		yield return null;
 	}

@@ -17,7 +17,7 @@ public class Test : MonoBehaviour
             for (int j = 100; j < 108; j += 2)
             {
                 unite u = new unite();
-                u.tr = (Transform)(Instantiate(prefabcube, new Vector3(j, 1, i), Quaternion.Euler(0, -90, 0)));
+                u.tr = Instantiate(prefabcube, new Vector3(j, 1, i), Quaternion.Euler(0, -90, 0));
                 listcube.Add(u);
             }
         }
