@@ -339,7 +339,7 @@ public class Controler : MonoBehaviour
 				}
 
 				for (int j = 0; j < listTowers.Count; j++) {					
-					if (now - listTowers [j].wait > 10000000) {
+					if (now - listTowers [j].wait > System.TimeSpan.TicksPerSecond) {
 						listTowers [j].wait = now;
 						for (int i = min; i < max; i++) {
 							d = Mathf.Pow (listBlue [i].pos.x - listTowers [j].pos.x, 2f) + Mathf.Pow (listBlue [i].pos.z - listTowers [j].pos.z, 2f);
@@ -360,13 +360,13 @@ public class Controler : MonoBehaviour
 						d = Mathf.Pow (listBlue [i].pos.x - listRed [j].pos.x, 2f) + Mathf.Pow (listBlue [i].pos.z - listRed [j].pos.z, 2f);
 						
 						if (d < 2.25f) {
-							if (now - listBlue [i].wait > 10000000) {
+							if (now - listBlue [i].wait > System.TimeSpan.TicksPerSecond) {
 								listBlue [i].wait = now;
 								listBlue [i].target = listRed [j]._controlUnit;
 								listBlue [i]._controlUnit.mvt = Typemvt.attacking;
 							}
 
-							if (now - listRed [j].wait > 10000000) {
+							if (now - listRed [j].wait > System.TimeSpan.TicksPerSecond) {
 								listRed [j].wait = now;
 								listRed [j].target = listBlue [i]._controlUnit;
 								listRed [j]._controlUnit.mvt = Typemvt.attacking;
@@ -392,7 +392,7 @@ public class Controler : MonoBehaviour
 										listBlue [i].target = listRed [j]._controlUnit;
 										listBlue [i]._controlUnit.mvt = Typemvt.movetotarget;
 									} else {
-										if (now - listBlue [i].wait > 10000000) {
+										if (now - listBlue [i].wait > System.TimeSpan.TicksPerSecond) {
 											listBlue [i].wait = now;
 											listBlue [i].target = listRed [j]._controlUnit;
 											listBlue [i]._controlUnit.mvt = Typemvt.attacking;
@@ -404,7 +404,7 @@ public class Controler : MonoBehaviour
 										listRed [j].target = listBlue [i]._controlUnit;
 										listRed [j]._controlUnit.mvt = Typemvt.movetotarget;
 									} else {
-										if (now - listRed [j].wait > 10000000) {
+										if (now - listRed [j].wait > System.TimeSpan.TicksPerSecond) {
 											listRed [j].wait = now;
 											listRed [j].target = listBlue [i]._controlUnit;
 											listRed [j]._controlUnit.mvt = Typemvt.attacking;
