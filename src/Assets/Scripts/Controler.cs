@@ -264,13 +264,11 @@ public class Controler : MonoBehaviour
 			}
 
 			for (int i = 0; i < nbThread; i++) {
-				Thread Thread1 = new Thread (ThreadCollision);
-				Thread1.Start (i);
+				new Thread (ThreadCollision).Start (i);
 			}
 		} else {
 			nbThread = 1;
-			Thread Thread1 = new Thread (ThreadCollision);
-			Thread1.Start (0);
+			new Thread (ThreadCollision).Start (0);
 		}
 	}
 
