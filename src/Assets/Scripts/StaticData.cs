@@ -70,7 +70,6 @@ public class StaticData : MonoBehaviour
 
         username = PlayerPrefs.GetString("username");
         email = PlayerPrefs.GetString("email");
-        username = PlayerPrefs.GetString("username");
         top10 = PlayerPrefs.GetString("top10");
 
 
