@@ -362,15 +362,15 @@ public class StaticData : MonoBehaviour
     public static string FormatTime(int time)
     {
         TimeSpan timeSpan = TimeSpan.FromSeconds(time);
-        if (time >= 86400)
+        if (time >= TimeSpan.SecondsPerDay)
         {
             return string.Format("{0:0}d {1:0}h", timeSpan.Days, timeSpan.Hours);
         }
-        else if (time >= 3600)
+        else if (time >= TimeSpan.SecondsPerHour)
         {
             return string.Format("{0:0}H {1:0}m", timeSpan.Hours, timeSpan.Minutes);
         }
-        else if (time >= 60)
+        else if (time >= TimeSpan.SecondsPerMinute)
         {
             return string.Format("{0:0}m {1:0}s", timeSpan.Minutes, timeSpan.Seconds);
         }
